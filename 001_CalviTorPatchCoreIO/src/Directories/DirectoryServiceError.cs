@@ -1,0 +1,8 @@
+namespace CalviTor.Patch.Core.IO.Directories
+{
+    public enum DirectoryServiceError
+    {
+        AlreadyExists,
+        DoesNotExist
+    }
+}
