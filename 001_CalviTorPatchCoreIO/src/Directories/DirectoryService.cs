@@ -168,10 +168,8 @@ namespace CalviTor.Patch.Core.IO.Directories
                 return DirectoryServiceError.DoesNotExist;
             }
 
-            Create(destination);
-
             var sourceDir = _pathService.GetAbsolutePath(source);
-            var destinationDir = _pathService.GetAbsolutePath(source);
+            var destinationDir = _pathService.GetAbsolutePath(destination);
 
             _fileSystem.Directory.Move(sourceDir, destinationDir);
 
