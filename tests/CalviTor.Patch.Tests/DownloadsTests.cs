@@ -1,4 +1,6 @@
 using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using CalviTor.Patch.Core;
 using CalviTor.Patch.Core.Hooks;
@@ -47,12 +49,28 @@ namespace CalviTor.Patch.Tests
             Get<IHookService>().RegisterHook(first);
             Get<IHookService>().RegisterHook(second);
 
-            var ranged = Get<IHttpService>().CreateRequest(HttpAbsoluteUrl.From(Server.Url + "file.bin"), new Range(0, 9));
+            var ranged = Get<IHttpService>().CreateRequest(HttpAbsoluteUrl.From(Server.Url + "file.bin"), new Range(0, 10));
             var whole = Get<IHttpService>().CreateRequest(HttpAbsoluteUrl.From(Server.Url + "file.bin"), Optional<Range>.None());
 
             Assert.Equal("bytes=0-9", ranged.UnderlyingRequest.Headers[HttpRequestHeader.Range]);
             Assert.Null(whole.UnderlyingRequest.Headers[HttpRequestHeader.Range]);
             Assert.Equal(new[] { (first, ranged), (second, ranged), (first, whole), (second, whole) }, calls);
+        }
+
+        [Fact]
+        public async Task UntrustedCertificateIsRefused()
+        {
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddDnsName("localhost");
+            request.CertificateExtensions.Add(names.Build());
+            using var certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            using var server = new RawServer(certificate, ("HTTP/1.1 200 OK\r\nContent-Length: 2", 2));
+
+            var response = Get<IHttpService>().CreateRequest(HttpAbsoluteUrl.From($"https://localhost:{server.Port}/a.txt"), Optional<Range>.None()).GetResponseAsync();
+
+            await Assert.ThrowsAsync<WebException>(() => response);
         }
 
         [Fact]
@@ -94,13 +112,50 @@ namespace CalviTor.Patch.Tests
         {
             Server.Serve("files/a.txt", Body);
 
-            var (ranged, slice) = await DownloadAsync("files/a.txt", new DownloadOptions(new Range(5, 9), 0));
+            var (ranged, slice) = await DownloadAsync("files/a.txt", new DownloadOptions(new Range(5, 10), 0));
+            var (_, end) = await DownloadAsync("files/a.txt", new DownloadOptions(new Range(15, Index.End), 0));
             var (blocks, whole) = await DownloadAsync("files/a.txt", new DownloadOptions(Optional<Range>.None(), 3));
 
             Assert.Equal(5, ranged.Ok.DownloadedBytes);
             Assert.Equal("56789", slice);
+            Assert.Equal("fghij", end);
             Assert.Equal(Body.Length, blocks.Ok.DownloadedBytes);
             Assert.Equal(Body, whole);
+        }
+
+        [Fact]
+        public async Task ResourceOverTwoGibibytesIsCountedWhole()
+        {
+            const long size = (long)int.MaxValue + 2;
+            using var server = new RawServer(null, ($"HTTP/1.1 200 OK\r\nContent-Length: {size}", size));
+
+            var result = await Get<IDownloadService>().DownloadAsync(HttpAbsoluteUrl.From($"http://127.0.0.1:{server.Port}/big.bin"), Stream.Null, DownloadOptions.Default, CancellationToken.None);
+
+            Assert.Equal(size, result.Ok.DownloadedBytes);
+        }
+
+        [Fact]
+        public async Task BodyWithoutContentLengthIsDownloadedWhole()
+        {
+            using var server = new RawServer(null, ("HTTP/1.1 200 OK", 30));
+            using var target = new MemoryStream();
+
+            var result = await Get<IDownloadService>().DownloadAsync(HttpAbsoluteUrl.From($"http://127.0.0.1:{server.Port}/a.txt"), target, DownloadOptions.Default, CancellationToken.None);
+
+            Assert.Equal(30, result.Ok.DownloadedBytes);
+            Assert.Equal("abcdefghijklmnopqrstuvwxyzabcd", Encoding.ASCII.GetString(target.ToArray()));
+        }
+
+        [Fact]
+        public async Task RetryWritesOverTheFailedAttemptsPartialBody()
+        {
+            using var server = new RawServer(null, ("HTTP/1.1 200 OK\r\nContent-Length: 20", 10), ("HTTP/1.1 200 OK\r\nContent-Length: 20", 20));
+            using var target = new MemoryStream();
+
+            var result = await Get<IDownloadService>().DownloadAsync(HttpAbsoluteUrl.From($"http://127.0.0.1:{server.Port}/a.txt"), target, DownloadOptions.Default, CancellationToken.None);
+
+            Assert.Equal(20, result.Ok.DownloadedBytes);
+            Assert.Equal("abcdefghijklmnopqrst", Encoding.ASCII.GetString(target.ToArray()));
         }
 
         [Fact]

@@ -6,8 +6,9 @@ using System.Text;
 namespace CalviTor.Patch.Tests
 {
     /// <summary>
-    /// An HTTP server on 127.0.0.1 serving fixed bodies with their Content-Length; a Range is
-    /// answered with 206 and its slice unless AnswersRange is off, an unknown path with 404.
+    /// An HTTP server on 127.0.0.1 serving fixed bodies with their Content-Length; a Range (open
+    /// ended too) is answered with 206 and its slice unless AnswersRange is off, an unknown path
+    /// with 404.
     /// </summary>
     public sealed class TestServer : IDisposable
     {
@@ -69,10 +70,12 @@ namespace CalviTor.Patch.Tests
                 var range = context.Request.Headers["Range"];
                 if (range != null && AnswersRange)
                 {
-                    var bounds = range.Substring("bytes=".Length).Split('-').Select(int.Parse).ToArray();
+                    var bounds = range.Substring("bytes=".Length).Split('-');
+                    var from = int.Parse(bounds[0]);
+                    var to = bounds[1].Length > 0 ? int.Parse(bounds[1]) : body.Length - 1;
                     response.StatusCode = 206;
-                    response.AddHeader("Content-Range", $"bytes {bounds[0]}-{bounds[1]}/{body.Length}");
-                    body = body[bounds[0]..(bounds[1] + 1)];
+                    response.AddHeader("Content-Range", $"bytes {from}-{to}/{body.Length}");
+                    body = body[from..(to + 1)];
                 }
 
                 response.ContentLength64 = body.Length;

@@ -24,6 +24,7 @@ namespace CalviTor.Patch.Tests
             Assert.Throws<AssertionException>(() => new HttpBaseUrl("ftp://127.0.0.1/"));
             Assert.Equal("/a/b/c", UrlsUtility.CombineMultiple("/a/", "/b\\", "c"));
             Assert.Equal("http://127.0.0.1:80/files/a%2Bb.txt", UrlsUtility.Encode("http://127.0.0.1/files/a+b.txt"));
+            Assert.Equal("http://user@127.0.0.1:80/files/a%2Bb.txt?token=x+y#part", UrlsUtility.Encode("http://user@127.0.0.1/files/a+b.txt?token=x+y#part"));
         }
     }
 }

@@ -10,10 +10,11 @@ public class DownloadMetrics : IDownloadMetrics
     /// </summary>
     private uint _totalBytesTransferred;
     /// <summary>
-    /// This is only ever increased here and nothing in this class resets it, so it is a running
-    /// total, not a rate.
+    /// The bytes of the second that started at <see cref="_secondStart"/>; it starts again at zero
+    /// each second.
     /// </summary>
     private uint _bytesTransferredPerSecond;
+    private long _secondStart = Environment.TickCount64;
     
     private readonly object _sync = new object();
 
@@ -21,7 +22,7 @@ public class DownloadMetrics : IDownloadMetrics
     public uint TotalBytesTransferred => _totalBytesTransferred;
     
     /// <inheritdoc />
-    public uint BytesTransferredPerSecond => _bytesTransferredPerSecond;
+    public uint BytesTransferredPerSecond => Environment.TickCount64 - _secondStart < 1000 ? _bytesTransferredPerSecond : 0;
 
     public void AddTransferredBytes(uint bytes)
     {
@@ -30,6 +31,11 @@ public class DownloadMetrics : IDownloadMetrics
         lock (_sync)
         {
             _totalBytesTransferred += bytes;
+            if (Environment.TickCount64 - _secondStart >= 1000)
+            {
+                _secondStart = Environment.TickCount64;
+                _bytesTransferredPerSecond = 0;
+            }
             _bytesTransferredPerSecond += bytes;
         }
     }

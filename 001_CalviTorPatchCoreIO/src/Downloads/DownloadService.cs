@@ -99,35 +99,40 @@ namespace CalviTor.Patch.Core.IO.Downloads
                     }
 
                     // The block size is capped at the response size, e.g. a 1000-byte response
-                    // with the 262144 default reads in 1000-byte blocks.
+                    // with the 262144 default reads in 1000-byte blocks. An unknown size (-1)
+                    // leaves it as it is.
                     var downloadBlockSize = (options.DownloadBlockSize != 0) ? options.DownloadBlockSize : DefaultDownloadBlockSize;
-                    if (response.ResponseSize < downloadBlockSize)
+                    if (response.ResponseSize >= 0 && response.ResponseSize < downloadBlockSize)
                     {
                         downloadBlockSize = (int) response.ResponseSize;
                     }
 
-                    var totalReadCount   = 0;
+                    long totalReadCount  = 0;
                     var currentReadCount = 0;
 
                     // The rented array can be larger than asked for, so reads stay limited to
                     // downloadBlockSize rather than buffer.Length.
                     var buffer = ArrayPool<byte>.Shared.Rent(downloadBlockSize);
 
-                    while ((currentReadCount = await response.ReadAsync(buffer, 0, downloadBlockSize, cancellationToken).ConfigureAwait(false)) > 0)
+                    try
                     {
-                        totalReadCount += currentReadCount;
+                        while ((currentReadCount = await response.ReadAsync(buffer, 0, downloadBlockSize, cancellationToken).ConfigureAwait(false)) > 0)
+                        {
+                            totalReadCount += currentReadCount;
 
-                        await target.WriteAsync(buffer, 0, currentReadCount, cancellationToken).ConfigureAwait(false);
-                        // Metrics are updated per block, so progress shows while the download
-                        // runs.
-                        _downloadMetrics.AddTransferredBytes((uint)currentReadCount);
+                            await target.WriteAsync(buffer, 0, currentReadCount, cancellationToken).ConfigureAwait(false);
+                            // Metrics are updated per block, so progress shows while the download
+                            // runs.
+                            _downloadMetrics.AddTransferredBytes((uint)currentReadCount);
+                        }
+
+                        await target.FlushAsync(cancellationToken).ConfigureAwait(false);
                     }
-
-                    await target.FlushAsync(cancellationToken).ConfigureAwait(false);
-
-                    // The buffer goes back to the pool only on success; if a read or write throws,
-                    // it is not returned.
-                    ArrayPool<byte>.Shared.Return(buffer);
+                    finally
+                    {
+                        // The buffer goes back to the pool also when a read or write throws.
+                        ArrayPool<byte>.Shared.Return(buffer);
+                    }
 
                     return new DownloadResult(totalReadCount);
                 }

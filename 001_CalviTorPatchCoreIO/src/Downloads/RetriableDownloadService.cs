@@ -67,12 +67,13 @@ namespace CalviTor.Patch.Core.IO.Downloads
         }
 
         /// <summary>
-        /// Each attempt writes into the same target with no rewind or truncation, so a partial
-        /// write from a failed attempt stays in the stream.
+        /// Each attempt writes into the same target; a seekable target is rewound to where the
+        /// first attempt started, so the next attempt writes over a failed attempt's partial bytes.
         /// </summary>
         public async Task<Result<DownloadResult, DownloadErrorPayload>> DownloadAsync(HttpAbsoluteUrl url, Stream target, DownloadOptions options, CancellationToken cancellationToken)
         {
             var currentRetries = 0;
+            long? startPosition = target.CanSeek ? target.Position : null;
             Result<DownloadResult, DownloadErrorPayload> result;
             // A do-while loop guarantees at least one attempt even when the count is zero.
             do
@@ -81,6 +82,11 @@ namespace CalviTor.Patch.Core.IO.Downloads
                 if (result.IsOk)
                 {
                     return result;
+                }
+
+                if (startPosition.HasValue)
+                {
+                    target.Position = startPosition.Value;
                 }
 
                 currentRetries++;

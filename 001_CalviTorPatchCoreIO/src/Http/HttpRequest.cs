@@ -31,10 +31,18 @@ public class HttpRequest
     /// <param name="range">The range header to add.</param>
     public void AddRange(Range range)
     {
-        // Index.Value is the offset from whichever end the Index counts from, so a from-end index
-        // would be sent as a plain start offset. HttpWebRequest.AddRange(from, to) produces an
-        // inclusive "bytes=from-to" header, so Range 0..99 asks for 100 bytes.
-        _request.AddRange(range.Start.Value, range.End.Value);
+        // Index.Value is the offset from whichever end the Index counts from, so a from-end start
+        // would be sent as a plain start offset. An end of ^0 asks for the rest of the resource
+        // ("bytes=from-"); any other end is exclusive, while HttpWebRequest.AddRange(from, to)
+        // produces an inclusive "bytes=from-to" header, so Range 0..100 asks for 100 bytes.
+        if (range.End.Equals(Index.End))
+        {
+            _request.AddRange(range.Start.Value);
+        }
+        else
+        {
+            _request.AddRange(range.Start.Value, range.End.Value - 1);
+        }
     }
 
     /// <summary>

@@ -79,15 +79,15 @@ public class HttpService : BaseService<HttpService>, IHttpService
             return false;
 
         // Each chain status other than an unknown revocation state triggers a full rebuild with
-        // online revocation checks over the entire chain. If every status is
-        // RevocationStatusUnknown, the certificate is accepted as it stands.
+        // online revocation checks over the entire chain, which ignores no chain error. If every
+        // status is RevocationStatusUnknown, the certificate is accepted as it stands.
         foreach (var t in chain!.ChainStatus) {
             if (t.Status == X509ChainStatusFlags.RevocationStatusUnknown) continue;
             chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
             chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
             // One minute is the limit for fetching revocation data during the rebuild.
             chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 1, 0);
-            chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+            chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
 
             // The cast assumes the callback receives an X509Certificate2, which is what the
             // framework passes for server certificates.

@@ -84,6 +84,8 @@ public static class UrlsUtility
             }
         }
         
-        return $"{uriBuilder.Scheme}://{uriBuilder.Host}:{uriBuilder.Port}{string.Join("/", segments)}";
+        // Only the path is replaced, so the user info, port, query and fragment stay as given.
+        uriBuilder.Path = string.Join("/", segments);
+        return uriBuilder.ToString();
     }
 }
