@@ -35,10 +35,10 @@ namespace CalviTor.Patch.Tests
                         stream = tls;
                     }
 
-                    var request = new List<byte>();
-                    while (!Encoding.ASCII.GetString(request.ToArray()).EndsWith("\r\n\r\n"))
+                    // The request is read up to the empty line that ends its headers.
+                    var request = new StreamReader(stream, Encoding.ASCII);
+                    while (!string.IsNullOrEmpty(await request.ReadLineAsync()))
                     {
-                        request.Add((byte)stream.ReadByte());
                     }
 
                     await stream.WriteAsync(Encoding.ASCII.GetBytes(head + "\r\nConnection: close\r\n\r\n"));

@@ -22,7 +22,9 @@ public class DownloadMetrics : IDownloadMetrics
     public uint TotalBytesTransferred => _totalBytesTransferred;
     
     /// <inheritdoc />
-    public uint BytesTransferredPerSecond => Environment.TickCount64 - _secondStart < 1000 ? _bytesTransferredPerSecond : 0;
+    public uint BytesTransferredPerSecond => SecondHasPassed ? 0 : _bytesTransferredPerSecond;
+
+    private bool SecondHasPassed => Environment.TickCount64 - _secondStart >= 1000;
 
     public void AddTransferredBytes(uint bytes)
     {
@@ -31,7 +33,7 @@ public class DownloadMetrics : IDownloadMetrics
         lock (_sync)
         {
             _totalBytesTransferred += bytes;
-            if (Environment.TickCount64 - _secondStart >= 1000)
+            if (SecondHasPassed)
             {
                 _secondStart = Environment.TickCount64;
                 _bytesTransferredPerSecond = 0;
