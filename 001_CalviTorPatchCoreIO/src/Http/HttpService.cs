@@ -81,8 +81,8 @@ public class HttpService : BaseService<HttpService>, IHttpService
         // Each chain status other than an unknown revocation state triggers a full rebuild with
         // online revocation checks over the entire chain, which ignores no chain error. If every
         // status is RevocationStatusUnknown, the certificate is accepted as it stands.
-        foreach (var t in chain!.ChainStatus) {
-            if (t.Status == X509ChainStatusFlags.RevocationStatusUnknown) continue;
+        foreach (var chainStatus in chain!.ChainStatus) {
+            if (chainStatus.Status == X509ChainStatusFlags.RevocationStatusUnknown) continue;
             chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
             chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
             // One minute is the limit for fetching revocation data during the rebuild.
